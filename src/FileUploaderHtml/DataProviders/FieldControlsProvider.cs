@@ -1,0 +1,97 @@
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.WebControls;
+using System;
+using System.Collections.Generic;
+using System.Web;
+
+namespace FileUploaderHtml.DataProviders
+{
+    class FieldControlsProvider
+    {
+        /// <summary>
+        /// Yields one control per editable field, in the list's field order. A null list throws
+        /// ArgumentNullException.
+        /// </summary>
+        internal IDictionary<SPField, System.Web.UI.Control> GetControlsForFields(SPList list)
+        {
+            if (list == null)
+                throw new ArgumentNullException();
+
+            Dictionary<SPField, System.Web.UI.Control> newIems = new Dictionary<SPField, System.Web.UI.Control>();
+            var fields = GetEditableFields(list);
+
+            foreach (SPField field in fields)
+            {
+                newIems.Add(field, GetFieldControl(field));
+            }
+
+            return newIems;
+        }
+
+        private System.Web.UI.Control GetFieldControl(SPField field)
+        {
+            System.Web.UI.Control fieldToolTip = null;
+
+            var list = field.ParentList;
+            var listId = list.ID;
+
+            // Rich text fields get a six-row InputFormTextBox in compatible mode instead of the
+            // field's own control.
+            if (field.FieldRenderingControl is RichTextField)
+            {
+                fieldToolTip = new InputFormTextBox
+                {
+                    RichText = true,
+                    RichTextMode = Microsoft.SharePoint.SPRichTextMode.Compatible,
+                    Rows = 6,
+                    TextMode = System.Web.UI.WebControls.TextBoxMode.MultiLine,
+                    EnableViewState = true
+                };
+            }
+            else if (field.TypeAsString == "TaxonomyFieldType" || field.TypeAsString == "TaxonomyFieldTypeMulti")
+            {
+                fieldToolTip = Helpers.TaxonomyUtils.AddTaxonomyControl(list.ParentWeb.Site, field);
+            }
+            else
+            {
+                // All other fields use their own rendering control, set up for a new item and
+                // bound by internal name.
+                BaseFieldControl control = field.FieldRenderingControl;
+                control.ControlMode = SPControlMode.New;
+                control.ListId = listId;
+                control.FieldName = field.InternalName;
+
+                // Context built from the list's default view and web, so the control resolves its
+                // list rather than the hosting page.
+                SPContext renderContext = SPContext.GetContext(HttpContext.Current, list.DefaultView.ID, listId, list.ParentWeb);
+                control.RenderContext = renderContext;
+
+                fieldToolTip = control;
+            }
+
+            return fieldToolTip;
+        }
+
+        /// <summary>
+        /// Excludes hidden, read-only and File-type fields, plus Content Type and Attachments.
+        /// </summary>
+        internal IEnumerable<SPField> GetEditableFields(SPList list)
+        {
+            var fieldsToEdit = new List<SPField>();
+            var fields = list.Fields;
+            foreach (SPField field in fields)
+            {
+                bool isEdit = !field.Hidden
+                    && !field.Type.Equals(SPFieldType.File)
+                    && !field.ReadOnlyField
+                    && !field.Id.Equals(SPBuiltInFieldId.ContentType)
+                    && !field.Id.Equals(SPBuiltInFieldId.Attachments);
+
+                if (isEdit)
+                    fieldsToEdit.Add(field);
+            }
+
+            return fieldsToEdit;
+        }
+    }
+}

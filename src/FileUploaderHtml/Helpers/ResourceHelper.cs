@@ -1,0 +1,27 @@
+using Microsoft.SharePoint;
+using System.Globalization;
+using Microsoft.SharePoint.Taxonomy;
+using Microsoft.SharePoint.WebControls;
+using Microsoft.SharePoint.Utilities;
+using System.Web.UI;
+
+namespace FileUploaderHtml.Helpers
+{
+    internal class ResourceHelper
+    {
+        public static uint CurrentUICulture()
+        {
+            var culture = (uint)(SPContext.Current != null 
+                ? (int)SPContext.Current.Web.Language 
+                : CultureInfo.CurrentCulture.LCID);
+            return culture;
+        }
+
+        internal static string GetLocalizedString(string resString)
+        {
+            var culture = CurrentUICulture();
+            return SPUtility.GetLocalizedString(string.Format("$Resources:Prirador.FileUploaderHtml,{0}", resString),
+                                                                                    "Prirador.FileUploaderHtml", culture);
+        }
+    }
+}

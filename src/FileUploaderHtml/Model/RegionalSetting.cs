@@ -1,0 +1,14 @@
+using System.Runtime.Serialization;
+
+namespace FileUploaderHtml.Model
+{
+    [DataContract]
+    public class RegionalSetting
+    {
+        [DataMember(Name = "cultureName")]
+        public string cultureName { get; set; }
+
+        [DataMember(Name = "UICulture")]
+        public uint UICulture { get; set; }
+    }
+}
