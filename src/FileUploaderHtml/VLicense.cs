@@ -93,22 +93,24 @@ namespace FileUploaderHtml
         }
 
         /// <summary>
-        /// Same validation without any notice; true whenever a SecureLicense is returned, whatever
-        /// its state.
+        /// Same validation without any notice; Item1 is true whenever a SecureLicense is returned,
+        /// whatever its state, and Item2 carries the refusal's message otherwise.
         /// </summary>
-        public bool CheckLicense()
+        public Tuple<bool, string> CheckLicense()
         {
             SecureLicense commonLicense = null;
+            var message = string.Empty;
             try
             {
                 commonLicense = LicenseManager.Validate(typeof(VLicense), this) as SecureLicense;
             }
             catch (Exception ex)
             {
+                message = ex.Message;
                 Prirador.Licensing.Helpers.PriradorTraceProvider.WriteTrace(ex.Message);
             }
 
-            return commonLicense != null;
+            return Tuple.Create(commonLicense != null, message);
         }
 
         #endregion

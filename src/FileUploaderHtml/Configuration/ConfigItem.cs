@@ -1,6 +1,7 @@
 namespace FileUploaderHtml.Configuration
 {
     using System;
+    using System.Collections.Generic;
     using System.Text.RegularExpressions;
 
     using Microsoft.SharePoint.Utilities;
@@ -76,12 +77,41 @@ namespace FileUploaderHtml.Configuration
 
         public ConfigType Type { get; set; }
 
+        /// <summary>
+        /// Stored as set by the settings; Upload GET replaces it with the result for the current user.
+        /// </summary>
+        public bool? IsDisable { get; set; }
+
+        public List<string> SPGroups { get; set; }
+
+        public string ForbiddenSymbols { get; set; }
+
+        public bool CheckinFiles { get; set; }
+
+        public int ItemID { get; set; }
+
+        public string BlockedTypes { get; set; }
+
+        public string IgnoredFiles { get; set; }
+
+        public List<string> EditFields { get; set; }
+
+        public string PredefinedFields { get; set; }
+
         #endregion
 
         internal string ToXml()
         {
             var serializer = new ConfigSettingSerializer();
             return serializer.Serialize(this.GetType(), this);
+        }
+
+        /// <summary>
+        /// The uploader's JSON config for this item.
+        /// </summary>
+        internal string ToJson()
+        {
+            return new UploaderConfig(this).ToJson();
         }
 
         internal static ConfigItem ToObject(string value)

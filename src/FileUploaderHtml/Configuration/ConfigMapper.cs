@@ -69,6 +69,25 @@ namespace FileUploaderHtml.Configuration
         }
 
         /// <summary>
+        /// The relevant config for this mapper's list, carrying the list's id.
+        /// </summary>
+        internal ConfigItem GetListConfig()
+        {
+            var config = this.GetRelevantConfig();
+            config.ListId = this._listId;
+            return config;
+        }
+
+        /// <summary>
+        /// The config stored under the web key, or the defaults.
+        /// </summary>
+        internal ConfigItem GetWebLevelConfig()
+        {
+            var empty = Guid.Empty.ToString();
+            return this._configStore.Contains(empty) ? ConfigItem.ToObject(this._configStore[empty]) : new ConfigItem();
+        }
+
+        /// <summary>
         /// The value is stored as given under this list's id, or under the farm key when the id is
         /// the empty Guid.
         /// </summary>

@@ -1,5 +1,4 @@
 using Microsoft.SharePoint;
-using Microsoft.SharePoint.Security;
 using System;
 using System.Collections.Generic;
 using System.Web;

@@ -109,6 +109,9 @@ namespace FileUploaderHtml.Configuration
         [DataMember(Name = "checkinFiles")]
         public bool CheckinFiles { get; set; }
 
+        [DataMember(Name = "isDisable")]
+        public bool? IsDisable { get; set; }
+
         /// <summary>
         /// Constructor creates UploaderConfig instance from ConfigItem
         /// and sets default locale.
@@ -120,12 +123,15 @@ namespace FileUploaderHtml.Configuration
             Validation.ArgumentNotNull(item, "ConfigItem");
 
             this.ListID = item.ListId;
-            // Needs an SPContext, and ListId must parse as a GUID; otherwise new Guid throws
-            // before the folder and limits are copied.
-            this.ListTitle = SPContext.Current.Web.Lists[new Guid(this.ListID)].Title;
-            // A null or empty folder path falls back to the server-relative URL of the library's
-            // root folder.
-            this.FolderPath = String.IsNullOrEmpty(item.FolderPath) ? SPContext.Current.Web.Lists[new Guid(this.ListID)].RootFolder.ServerRelativeUrl : item.FolderPath;
+            this.FolderPath = item.FolderPath;
+            // Needs an SPContext, and a ListId, when there is one, must parse as a GUID. A null or
+            // empty folder path then falls back to the server-relative URL of the library's root
+            // folder; the web-level config has no list.
+            if (!string.IsNullOrEmpty(this.ListID))
+            {
+                this.ListTitle = SPContext.Current.Web.Lists[new Guid(this.ListID)].Title;
+                this.FolderPath = String.IsNullOrEmpty(item.FolderPath) ? SPContext.Current.Web.Lists[new Guid(this.ListID)].RootFolder.ServerRelativeUrl : item.FolderPath;
+            }
             this.OverwriteFiles = item.OverwriteFiles;
             this.AllowToChangeOverwrite = item.ShowOverwriteOption;
             this.AllowToChangeFolderPath = item.ShowChangeFolderOption;
@@ -136,6 +142,7 @@ namespace FileUploaderHtml.Configuration
             this.TotalFileSize = item.AllFilesSize;
             this.ItemID = item.ItemID;
             this.CheckinFiles = item.CheckinFiles;
+            this.IsDisable = item.IsDisable;
 
             // These lists are never null, so the JSON always carries an array, empty when nothing
             // is configured.

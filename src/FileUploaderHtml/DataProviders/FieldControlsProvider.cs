@@ -3,6 +3,8 @@ using Microsoft.SharePoint.WebControls;
 using System;
 using System.Collections.Generic;
 using System.Web;
+using FileUploaderHtml.Helpers;
+using FileUploaderHtml.Model;
 
 namespace FileUploaderHtml.DataProviders
 {
@@ -28,7 +30,7 @@ namespace FileUploaderHtml.DataProviders
             return newIems;
         }
 
-        private System.Web.UI.Control GetFieldControl(SPField field)
+        internal static System.Web.UI.Control GetFieldControl(SPField field)
         {
             System.Web.UI.Control fieldToolTip = null;
 
@@ -75,7 +77,7 @@ namespace FileUploaderHtml.DataProviders
         /// <summary>
         /// Excludes hidden, read-only and File-type fields, plus Content Type and Attachments.
         /// </summary>
-        internal IEnumerable<SPField> GetEditableFields(SPList list)
+        internal static IEnumerable<SPField> GetEditableFields(SPList list)
         {
             var fieldsToEdit = new List<SPField>();
             var fields = list.Fields;
@@ -92,6 +94,34 @@ namespace FileUploaderHtml.DataProviders
             }
 
             return fieldsToEdit;
+        }
+
+        /// <summary>
+        /// The value a field control holds: text boxes give their text, field controls their value,
+        /// and the taxonomy picker its "Label|guid" pairs.
+        /// </summary>
+        internal static object GetFieldControlValue(System.Web.UI.Control ctrl)
+        {
+            if (ctrl is InputFormTextBox)
+                return ((InputFormTextBox)ctrl).Text;
+            if (ctrl is BaseFieldControl)
+                return ((BaseFieldControl)ctrl).Value;
+            return TaxonomyUtils.GetTaxonomyValue(ctrl);
+        }
+
+        internal static void SetFieldValue(System.Web.UI.Control ctrl, ItemFieldValue value)
+        {
+            if (ctrl is InputFormTextBox)
+                ((InputFormTextBox)ctrl).Text = value.Value;
+            else if (ctrl is BaseFieldControl)
+                ((BaseFieldControl)ctrl).Value = value.GetFormattedValue();
+        }
+
+        internal static void SetTaxonomyFieldValue(System.Web.UI.Control ctrl, MetadataFieldValue value)
+        {
+            var taggingControl = ctrl as Microsoft.SharePoint.Taxonomy.TaxonomyWebTaggingControl;
+            if (taggingControl != null)
+                taggingControl.Text = value.Terms;
         }
     }
 }

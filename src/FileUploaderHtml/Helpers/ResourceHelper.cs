@@ -17,6 +17,14 @@ namespace FileUploaderHtml.Helpers
             return culture;
         }
 
+        /// <summary>
+        /// The culture of the current web's language.
+        /// </summary>
+        internal static CultureInfo Culture
+        {
+            get { return new CultureInfo((int)CurrentUICulture()); }
+        }
+
         internal static string GetLocalizedString(string resString)
         {
             var culture = CurrentUICulture();

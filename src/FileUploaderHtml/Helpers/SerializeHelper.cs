@@ -61,7 +61,7 @@ namespace FileUploaderHtml.Helpers
         /// T sets the contract type used to write o, so o must be a T or a type known to T's
         /// contract.
         /// </summary>
-        internal static string SerializeToJSON<T>(object o)
+        internal static string SerializeToJSON<T>(T o)
         {
             if (o == null)
             {

@@ -2,6 +2,7 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.Taxonomy;
 using FileUploaderHtml.DataObj;
 using System.Web.UI;
+using FileUploaderHtml.Model;
 
 namespace FileUploaderHtml.Helpers
 {
@@ -96,6 +97,37 @@ namespace FileUploaderHtml.Helpers
             }
 
             return tsValue;
+        }
+
+        /// <summary>
+        /// Sets a managed metadata field of the item from the value's "Label|guid" pairs, one for a
+        /// single-value field and any number, separated by ';', for a multi-value one.
+        /// </summary>
+        internal static void SetTaxonomyFieldValue(SPListItem item, MetadataFieldValue value)
+        {
+            var taxonomyField = (TaxonomyField)item.Fields.GetFieldByInternalName(value.FieldInternalName);
+            if (taxonomyField.AllowMultipleValues)
+            {
+                var valueCollection = new TaxonomyFieldValueCollection(taxonomyField);
+                valueCollection.PopulateFromLabelGuidPairs(value.Terms);
+                taxonomyField.SetFieldValue(item, valueCollection);
+            }
+            else
+            {
+                var v = new TaxonomyFieldValue(taxonomyField);
+                v.PopulateFromLabelGuidPair(value.Terms);
+                taxonomyField.SetFieldValue(item, v);
+            }
+        }
+
+        /// <summary>
+        /// A required taxonomy control is valid once it holds a value.
+        /// </summary>
+        internal static bool ValidateControl(Control control, out string message)
+        {
+            var isValid = !string.IsNullOrEmpty(GetTaxonomyValue(control));
+            message = isValid ? string.Empty : "You must specify a value for this required field.";
+            return isValid;
         }
     }
 }

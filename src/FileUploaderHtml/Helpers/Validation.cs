@@ -20,5 +20,16 @@ namespace FileUploaderHtml.Helpers
                 throw new ArgumentException( "Argument must not be null and not empty", argumentName );
             }
         }
+
+        /// <summary>
+        /// Reads a date given as JavaScript milliseconds or as text in the invariant culture.
+        /// </summary>
+        public static DateTime ParseDate(string value)
+        {
+            long milliseconds;
+            return long.TryParse(value, out milliseconds)
+                ? DateTimeHelper.FromJavaScriptMilliseconds(milliseconds)
+                : DateTime.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+        }
     }
 }

@@ -31,7 +31,21 @@ namespace FileUploaderHtml.Model
             Validation.ArgumentNotNull(f, "Field");
             Validation.ArgumentNotNull(value, "value");
 
-            MetadataFieldValues.Add(TaxonomyUtils.GetMetadataValue(f, value));
+            var metadata = (DataObj.MetadataValue)TaxonomyUtils.GetMetadataValue(f, value);
+            if (metadata != null)
+            {
+                MetadataFieldValues.Add(new MetadataFieldValue
+                {
+                    ID = f.Id.ToString(),
+                    FieldInternalName = metadata.FieldName,
+                    Type = f.TypeAsString,
+                    FieldDisplayName = f.Title,
+                    TermStoreName = metadata.TermStoreName,
+                    TermGroupName = metadata.TermGroupName,
+                    TermSetName = metadata.TermSetName,
+                    Terms = string.Join(";", metadata.Terms.Select(t => t.FullName))
+                });
+            }
         }
         internal void AddFieldValue(SPField f, object value)
         {

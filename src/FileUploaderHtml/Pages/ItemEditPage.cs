@@ -82,7 +82,7 @@ namespace FileUploaderHtml.Pages
         private void btnSave_Click(object sender, EventArgs e)
         {
 
-            var fields = _fieldControlsProvider.GetEditableFields(list);
+            var fields = FieldControlsProvider.GetEditableFields(list);
 
             if (ValidateForm(fields))
             {
