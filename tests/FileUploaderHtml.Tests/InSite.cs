@@ -1,0 +1,50 @@
+using System;
+using System.Linq;
+using FileUploaderHtml.Configuration;
+using Microsoft.SharePoint;
+
+namespace FileUploaderHtml.Tests
+{
+    /// <summary>Static code the tests run inside the site's domain; arguments are joined by '|'.</summary>
+    public static class InSite
+    {
+        private static SPWeb Web { get { return new SPSite(new Guid("5a3f1c2e-8d4b-4e6a-9c7f-1b2d3e4f5a60")).RootWeb; } }
+
+        /// <summary>listId|config XML: stores the list's config for the web.</summary>
+        public static string SaveConfig(string argument)
+        {
+            var parts = argument.Split(new[] { '|' }, 2);
+            new ConfigMapper(parts[0], Web.Site, Web.ID.ToString()).SetConfig(parts[1]);
+            return string.Empty;
+        }
+
+        /// <summary>File URL: "item id;checked out by;content", or "missing".</summary>
+        public static string DescribeFile(string url)
+        {
+            var file = Web.GetFile(url);
+            if (file == null || !Web.GetFolder(url.Substring(0, url.LastIndexOf('/'))).Files.Any(f => f.Name == file.Name)) return "missing";
+            return file.Item.ID + ";" + (file.CheckedOutByUser == null ? "" : file.CheckedOutByUser.Name) + ";" + System.Text.Encoding.UTF8.GetString(file.OpenBinary());
+        }
+
+        /// <summary>listId|itemId|field: the item's value as text.</summary>
+        public static string ItemValue(string argument)
+        {
+            var parts = argument.Split('|');
+            return Convert.ToString(Web.Lists[new Guid(parts[0])].GetItemById(int.Parse(parts[1]))[parts[2]], System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>listId|itemId: the item's attachment names joined by ','.</summary>
+        public static string Attachments(string argument)
+        {
+            var parts = argument.Split('|');
+            return string.Join(",", Web.Lists[new Guid(parts[0])].GetItemById(int.Parse(parts[1])).Attachments);
+        }
+
+        /// <summary>URL: checks the file out to the current user.</summary>
+        public static string CheckOut(string url)
+        {
+            Web.GetFile(url).CheckOut();
+            return string.Empty;
+        }
+    }
+}
