@@ -125,7 +125,8 @@ namespace FileUploaderHtml.ControlTemplates.EditToolParts
                 if (selectedItem != null)
                 {
                     ddlLists.ClearSelection();
-                    selectedItem.Selected = true;
+                    // Selected through SelectedValue, which the page's later DataBind keeps.
+                    ddlLists.SelectedValue = selectedItem.Value;
                 }
             }
         }
