@@ -48,3 +48,21 @@ namespace FileUploaderHtml.Tests
         }
     }
 }
+
+namespace FileUploaderHtml.Tests
+{
+    public static class InSiteLicence
+    {
+        /// <summary>Checks the licence twice into one placeholder: "result;controls;notice".</summary>
+        public static string CheckTwice(string argument)
+        {
+            var page = new System.Web.UI.Page { AppRelativeVirtualPath = "~/default.aspx" };
+            var placeHolder = new System.Web.UI.WebControls.PlaceHolder();
+            page.Controls.Add(placeHolder);
+            new VLicense().CheckLicense(placeHolder);
+            var result = new VLicense().CheckLicense(placeHolder);
+            var notice = (System.Web.UI.HtmlControls.HtmlGenericControl)placeHolder.FindControl("divLicense");
+            return result + ";" + placeHolder.Controls.Count + ";" + notice.InnerHtml;
+        }
+    }
+}
