@@ -58,12 +58,16 @@ namespace FileUploaderHtml.Tests
         }
 
         [Fact]
-        public void UploadWithoutAFileAnswersNothing()
+        public void UploadWithoutAFileOrWithAnEmptyOneAnswersNothing()
         {
             var response = site.Post(Api + "Upload.ashx", "folder=%2FVideos", "application/x-www-form-urlencoded");
 
             Assert.Equal(200, response.Status);
             Assert.Equal(string.Empty, response.Text);
+
+            var empty = site.Upload("/Videos", "empty.txt", string.Empty, false);
+            Assert.Equal(string.Empty, empty.Text);
+            Assert.Equal("missing", Run(InSite.DescribeFile, "/Videos/empty.txt"));
         }
 
         [Fact]

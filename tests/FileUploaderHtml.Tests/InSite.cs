@@ -21,8 +21,8 @@ namespace FileUploaderHtml.Tests
         /// <summary>File URL: "item id;checked out by;content", or "missing".</summary>
         public static string DescribeFile(string url)
         {
+            if (!Web.GetFolder(url.Substring(0, url.LastIndexOf('/'))).Files.Any(f => url.EndsWith("/" + f.Name))) return "missing";
             var file = Web.GetFile(url);
-            if (file == null || !Web.GetFolder(url.Substring(0, url.LastIndexOf('/'))).Files.Any(f => f.Name == file.Name)) return "missing";
             return file.Item.ID + ";" + (file.CheckedOutByUser == null ? "" : file.CheckedOutByUser.Name) + ";" + System.Text.Encoding.UTF8.GetString(file.OpenBinary());
         }
 
