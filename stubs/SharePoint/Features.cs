@@ -19,7 +19,6 @@ namespace Microsoft.SharePoint
         public virtual void FeatureActivated(SPFeatureReceiverProperties properties) { }
         public virtual void FeatureDeactivating(SPFeatureReceiverProperties properties) { }
         public virtual void FeatureInstalled(SPFeatureReceiverProperties properties) { }
-        public virtual void FeatureUninstalling(SPFeatureReceiverProperties properties) { }
         public virtual void FeatureUpgrading(SPFeatureReceiverProperties properties, string upgradeActionName, IDictionary<string, string> parameters) { }
     }
 }

@@ -43,8 +43,6 @@ namespace Microsoft.SharePoint
         internal string FileName;
         internal byte[] Content;
         internal SPUser CheckedOutBy;
-        internal int MajorVersion;
-        internal int MinorVersion;
     }
 
     public class SPList
@@ -107,7 +105,6 @@ namespace Microsoft.SharePoint
                     row.FileName = Store.Attr(e, "name");
                     row.Values["FileLeafRef"] = row.FileName;
                     row.Content = Encoding.UTF8.GetBytes(Store.Attr(e, "content", ""));
-                    row.MajorVersion = 1;
                 }
             }
         }
@@ -269,12 +266,11 @@ namespace Microsoft.SharePoint
         internal SPList List { get; private set; }
         public bool Exists { get { return List != null; } }
         public string ServerRelativeUrl { get; private set; }
-        public string Name { get { return ServerRelativeUrl.Substring(ServerRelativeUrl.LastIndexOf('/') + 1); } }
         public Guid ParentListId { get { return List == null ? Guid.Empty : List.ID; } }
         public SPFileCollection Files { get { return new SPFileCollection(this); } }
         public IList<SPContentType> UniqueContentTypeOrder { get { return null; } }
 
-        /// <summary>Saves the folder; it counts its files anew.</summary>
+        /// <summary>Saves the folder; one that does not exist can't be saved.</summary>
         public void Update()
         {
             if (!Exists) throw new FileNotFoundException("The folder " + ServerRelativeUrl + " does not exist.");
@@ -292,8 +288,6 @@ namespace Microsoft.SharePoint
                 return folder.List.Rows.FirstOrDefault(r => r.FileName != null && string.Equals(r.FolderUrl, folder.ServerRelativeUrl, StringComparison.OrdinalIgnoreCase)
                     && string.Equals(r.FileName, name, StringComparison.OrdinalIgnoreCase));
         }
-
-        public int Count { get { return this.Count(); } }
 
         public SPFile this[string urlOfFile]
         {
@@ -335,7 +329,6 @@ namespace Microsoft.SharePoint
             var ms = new MemoryStream();
             file.CopyTo(ms);
             row.Content = ms.ToArray();
-            row.MinorVersion++;
             return new SPFile(folder.List, row);
         }
 
@@ -361,7 +354,6 @@ namespace Microsoft.SharePoint
         public string ServerRelativeUrl { get { return row.FolderUrl + "/" + row.FileName; } }
         public SPListItem Item { get { return new SPListItem(list, row); } }
         public SPUser CheckedOutByUser { get { return row.CheckedOutBy; } }
-        public string UIVersionLabel { get { return row.MajorVersion + "." + row.MinorVersion; } }
         public byte[] OpenBinary() { return row.Content; }
 
         public void CheckOut()
@@ -374,7 +366,6 @@ namespace Microsoft.SharePoint
         {
             if (row.CheckedOutBy == null) throw new SPException("The file " + ServerRelativeUrl + " is not checked out.");
             row.CheckedOutBy = null;
-            if (checkinType == SPCheckinType.MajorCheckIn) { row.MajorVersion++; row.MinorVersion = 0; }
         }
 
         public void Update() { }

@@ -98,7 +98,6 @@ namespace Microsoft.SharePoint
         internal void SetRootWeb(SPWeb web) { rootWeb = web; }
         public Guid ID { get; private set; }
         public SPWeb RootWeb { get { return rootWeb; } }
-        public string Url { get { return rootWeb.Url; } }
         public void Dispose() { }
     }
 

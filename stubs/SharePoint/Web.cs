@@ -52,7 +52,6 @@ namespace Microsoft.SharePoint
         public SPSite Site { get; private set; }
         public SPListCollection Lists { get; private set; }
         public SPGroupCollection Groups { get; private set; }
-        public string ServerRelativeUrl { get { return "/"; } }
 
         /// <summary>The address the current request came in on, or this machine's when there is none.</summary>
         public string Url

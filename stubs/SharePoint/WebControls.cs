@@ -39,9 +39,6 @@ namespace Microsoft.SharePoint.WebControls
     public class ScriptLink : Control
     {
         public string Name { get; set; }
-        public bool Localizable { get; set; }
-        public bool LoadAfterUI { get; set; }
-        public bool OnDemand { get; set; }
 
         protected override void Render(HtmlTextWriter writer)
         {
@@ -81,8 +78,6 @@ namespace Microsoft.SharePoint.WebControls
     public class PickerEntity
     {
         public string Key { get; set; }
-        public string DisplayText { get; set; }
-        public bool IsResolved { get; set; }
     }
 
     /// <summary>A people picker as a text box of logins separated by ';'.</summary>
@@ -98,7 +93,7 @@ namespace Microsoft.SharePoint.WebControls
             get
             {
                 return new ArrayList(Text.Split(';').Select(k => k.Trim()).Where(k => k.Length > 0)
-                    .Select(k => new PickerEntity { Key = k, DisplayText = k, IsResolved = true }).ToList());
+                    .Select(k => new PickerEntity { Key = k }).ToList());
             }
         }
     }
