@@ -219,17 +219,9 @@ namespace FileUploaderHtml.Pages
                 {
                     return new SPContentTypeId(((DropDownList)ctrl).SelectedValue);
                 }
-                else if (ctrl is InputFormTextBox)
-                {
-                    return ((InputFormTextBox)ctrl).Text;
-                }
-                else if (ctrl is BaseFieldControl)
-                {
-                    return ((BaseFieldControl)ctrl).Value;
-                }
                 else
                 {
-                    return TaxonomyUtils.GetTaxonomyValue(ctrl);
+                    return FieldControlsProvider.GetFieldControlValue(ctrl);
                 }
             }
 
