@@ -300,8 +300,9 @@ namespace Microsoft.SharePoint
         }
 
         /// <summary>
-        /// Stores a file. An existing file is replaced only with overwrite and no metadata of its own,
-        /// or when the current user has it checked out; otherwise SPException.
+        /// Stores a file. An existing file is never replaced without overwrite; with overwrite it is
+        /// replaced when it has no metadata of its own or the current user has it checked out.
+        /// Otherwise SPException.
         /// </summary>
         public SPFile Add(string urlOfFile, Stream file, bool overwrite)
         {
@@ -314,7 +315,7 @@ namespace Microsoft.SharePoint
             {
                 var mine = row.CheckedOutBy != null && row.CheckedOutBy.ID == user.ID;
                 var metadata = row.Values.Any(v => v.Value != null && folder.List.Fields.Items.Skip(5).Any(f => f.InternalName == v.Key));
-                if (!mine && (!overwrite || metadata))
+                if (!overwrite || (metadata && !mine))
                     throw new SPException("A file with the name " + folder.ServerRelativeUrl + "/" + urlOfFile + " already exists.");
             }
             else

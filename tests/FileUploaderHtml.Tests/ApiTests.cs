@@ -25,6 +25,11 @@ namespace FileUploaderHtml.Tests
 
             Assert.Equal(200, response.Status);
             Assert.Equal(response.Text + ";;first quarter", Run(InSite.DescribeFile, "/Shared Documents/Reports/q1.txt"));
+
+            var again = site.Upload("/Shared Documents/Reports", "q1.txt", "second quarter", false);
+            Assert.Equal(500, again.Status);
+            Assert.StartsWith("{\"message\":\"A file with the name", again.Text);
+            Assert.EndsWith(";first quarter", Run(InSite.DescribeFile, "/Shared Documents/Reports/q1.txt"));
         }
 
         [Fact]
@@ -42,7 +47,7 @@ namespace FileUploaderHtml.Tests
         [Fact]
         public void UploadOverAFileWithMetadataChecksItOutReplacesAndChecksItIn()
         {
-            var response = site.Upload("/Shared Documents/Reports", "policy.docx", "new policy", false);
+            var response = site.Upload("/Shared Documents/Reports", "policy.docx", "new policy", true);
 
             Assert.Equal(200, response.Status);
             Assert.Equal(response.Text + ";;new policy", Run(InSite.DescribeFile, "/Shared Documents/Reports/policy.docx"));
