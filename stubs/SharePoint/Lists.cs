@@ -302,13 +302,16 @@ namespace Microsoft.SharePoint
         /// <summary>
         /// Stores a file. An existing file is never replaced without overwrite; with overwrite it is
         /// replaced when it has no metadata of its own or the current user has it checked out.
-        /// Otherwise SPException.
+        /// Otherwise SPException. The content is read before that check, as SharePoint streams it
+        /// first.
         /// </summary>
         public SPFile Add(string urlOfFile, Stream file, bool overwrite)
         {
             if (!folder.Exists) throw new SPException("The folder " + folder.ServerRelativeUrl + " does not exist.");
             if (string.IsNullOrEmpty(urlOfFile) || urlOfFile.IndexOfAny("\\/:*?\"<>|#%".ToCharArray()) >= 0)
                 throw new SPException("The file name " + urlOfFile + " is not valid.");
+            var ms = new MemoryStream();
+            file.CopyTo(ms);
             var user = folder.List.ParentWeb.CurrentUser;
             var row = Find(urlOfFile);
             if (row != null)
@@ -327,8 +330,6 @@ namespace Microsoft.SharePoint
                 row.Values["ContentTypeId"] = folder.List.ContentTypes.Items[0].Id.ToString();
                 if (folder.List.ForceCheckout) row.CheckedOutBy = user;
             }
-            var ms = new MemoryStream();
-            file.CopyTo(ms);
             row.Content = ms.ToArray();
             return new SPFile(folder.List, row);
         }

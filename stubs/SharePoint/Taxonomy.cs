@@ -163,14 +163,14 @@ namespace Microsoft.SharePoint.Taxonomy
     /// <summary>The term picker as a text box of "Label|guid" pairs separated by ';'.</summary>
     public class TaxonomyWebTaggingControl : TextBox
     {
-        public TaxonomyWebTaggingControl() { TermSetId = new List<Guid>(); }
+        public TaxonomyWebTaggingControl() { SspId = new List<Guid>(); }
 
         public bool IsMulti { get; set; }
         public bool IsAddTerms { get; set; }
         public bool AllowFillIn { get; set; }
         public bool IsSpanTermSets { get; set; }
         public bool IsSpanTermStores { get; set; }
-        public List<Guid> TermSetId { get; private set; }
+        public List<Guid> SspId { get; private set; }
         public string FieldName { get; set; }
         public string FieldId { get; set; }
         public string SSPList { get; set; }

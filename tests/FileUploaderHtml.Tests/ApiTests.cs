@@ -123,7 +123,7 @@ namespace FileUploaderHtml.Tests
             site.Post(Api + "Field.ashx?c=updatefield&listID=" + SiteFixture.Documents + "&itemID=" + id, body);
             var item = SiteFixture.Documents + "|" + id + "|";
             Assert.Equal("Memo", Run(InSite.ItemValue, item + "Category"));
-            Assert.Equal("01/02/1970 00:00:00", Run(InSite.ItemValue, item + "DueDate"));
+            Assert.Equal("01/01/1970 19:00:00", Run(InSite.ItemValue, item + "DueDate"));
             Assert.Equal("Report", Run(InSite.ItemValue, item + "ContentType"));
         }
 

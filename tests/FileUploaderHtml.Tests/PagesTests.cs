@@ -60,6 +60,12 @@ namespace FileUploaderHtml.Tests
                 "ItemEditID$fldx_0x0101e1000001_0000_4000_8000_000000000001$TextField", "Memo");
 
             Assert.Contains("?up_fields=Title%2cCategory%2cContentType&amp;up_Title=Q%201&amp;up_Category=Memo&amp;up_ContentType=0x0101", result.Text);
+
+            // Contracts has one content type, so there is no content type drop-down.
+            var single = Pages + "QueryStringGenerator.aspx?listId=" + SiteFixture.Contracts;
+            var title = site.PostForm(single, site.Get(single), "btnOK", "OK", "FieldsPickerID$vfd_hfFields", "fa564e0f-0c70-4ab9-b863-0177e6ddd247");
+            var lease = site.PostForm(single, title, "btnOK", "OK", "ItemEditID$fldx_0x0101fa564e0f_0c70_4ab9_b863_0177e6ddd247$TextField", "Lease");
+            Assert.Contains("?fields=Title%2cContentType&amp;Title=Lease", lease.Text);
         }
 
         [Fact]
@@ -79,6 +85,7 @@ namespace FileUploaderHtml.Tests
             var page = site.Get(web);
             Assert.Contains("spanPriradorLicense", page.Text);
             Assert.DoesNotContain("txbFileSize", page.Text);
+            Assert.Contains("spanPriradorLicense", site.Get(Pages + "FileUploaderConfigPage.aspx").Text);
 
             var saved = site.PostForm(web, page, "btnOk", "OK", "txbFileSize", "12", "txbFilesTypes", "PDF");
             Assert.Equal("http://127.0.0.1:8080/_layouts/settings.aspx", saved.Headers["Location"]);

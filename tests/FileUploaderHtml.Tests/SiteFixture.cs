@@ -25,6 +25,8 @@ namespace FileUploaderHtml.Tests
             var source = Host.Program.FindSource();
             Host.Program.LayOut(source, SitePath);
             Environment.SetEnvironmentVariable("SP_SITE_PATH", SitePath);
+            // A server five hours behind UTC, so dates sent in UTC show whether they are converted.
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT+5");
             Host.Program.Deploy(source);
             Agent = (Agent)ApplicationHost.CreateApplicationHost(typeof(Agent), "/", SitePath);
         }

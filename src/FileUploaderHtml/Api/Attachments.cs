@@ -50,7 +50,7 @@ namespace FileUploaderHtml.Api
             {
                 var unduplicatedSymbols = new string((from x in config.ForbiddenSymbols
                                                       select x).ToHashSet().ToArray());
-                var regSymb = new Regex(string.Format("[{0}]", Regex.Escape(unduplicatedSymbols)));
+                var regSymb = new Regex(string.Format("[{0}]", Regex.Escape(unduplicatedSymbols).Replace("]", @"\]").Replace("-", @"\-")));
                 strFileUrl = regSymb.Replace(strFileUrl, "");
             }
 

@@ -284,9 +284,9 @@ namespace FileUploaderHtml.Api
                                 {
                                     // Milliseconds since the Unix epoch turned into .NET ticks:
                                     // 10,000 ticks per ms plus the epoch offset. Example: 0 gives
-                                    // 1970-01-01 00:00.
+                                    // 1970-01-01 00:00 UTC, stored as the server's local time.
                                     javaScriptTicks = (javaScriptTicks * 10000) + 621355968000000000;
-                                    DateTime spNetDateTime = new DateTime(javaScriptTicks);
+                                    DateTime spNetDateTime = new DateTime(javaScriptTicks, DateTimeKind.Utc).ToLocalTime();
                                     listItem[field.FieldInternalName] = spNetDateTime;
                                 }
                             }

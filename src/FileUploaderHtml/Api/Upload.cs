@@ -92,7 +92,7 @@ namespace FileUploaderHtml.Api
                         // class; each one is removed, not replaced. Example: "a#b%.docx" with "#%"
                         // becomes "ab.docx".
                         string re = new string(new HashSet<char>(listConfig.ForbiddenSymbols.Select(x => x)).ToArray());
-                        var sanitizerRegex = new Regex(string.Format("[{0}]", Regex.Escape(re)));
+                        var sanitizerRegex = new Regex(string.Format("[{0}]", Regex.Escape(re).Replace("]", @"\]").Replace("-", @"\-")));
                         filename = sanitizerRegex.Replace(filename, "");
                     }
 
@@ -137,6 +137,8 @@ namespace FileUploaderHtml.Api
                         }
                         spf.CheckOut();
                         spf.Update();
+                        // The first attempt may have read the posted stream already.
+                        postedFile.InputStream.Position = 0;
                         if (postedFile.ContentType.Contains("video") && spList.HasVideoSet())
                         {
                             var videoUrl = VideoSet.UploadVideo(spList, filename, postedFile.InputStream, overwrite, folder);
@@ -152,9 +154,9 @@ namespace FileUploaderHtml.Api
                         spf.CheckIn("Prirador.Uploader", SPCheckinType.MajorCheckIn);
                         spf.Update();
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        throw ex;
+                        throw;
                     }
 
                     // On a normal upload, a file left checked out is checked in only when the list

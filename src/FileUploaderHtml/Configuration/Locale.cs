@@ -220,6 +220,7 @@ namespace FileUploaderHtml.Configuration
             this.FileFullNameLimitReached = ResourceHelper.GetLocalizedString("MaxFullFileLength_LimitException");
             this.TypesLimitReached = ResourceHelper.GetLocalizedString("MainPage_ConfigInfo_AllowedTypes_LimitException");
             this.FileTypeBlocked = ResourceHelper.GetLocalizedString("MainPage_ConfigInfo_BlockedTypes_Exception");
+            this.FileNameIgnored = ResourceHelper.GetLocalizedString("MainPage_ConfigInfo_IgnoredFiles_Exception");
             this.FolderPageTitle = ResourceHelper.GetLocalizedString("FolderBrowserWindow_Title");
             this.FolderPageSelectedText = ResourceHelper.GetLocalizedString("FolderBrowserWindow_selectedPathLabel_Text");
             // EditPageTitle and EditAllPropertiesTitle read the same key, so both show identical

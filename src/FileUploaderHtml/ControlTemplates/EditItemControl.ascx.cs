@@ -308,6 +308,9 @@ namespace FileUploaderHtml.ControlTemplates
 
         private string GetFieldControlID(Guid fieldID, string contentTypeID)
         {
+            // With one content type the drop-down stays empty; its controls carry that type's ID.
+            if (string.IsNullOrEmpty(contentTypeID))
+                contentTypeID = AllowedContentTypes.Select(ct => ct.Id.ToString()).FirstOrDefault();
             return (ChildControlPrefix + contentTypeID + fieldID.ToString()).Replace("-", "_");
         }
 

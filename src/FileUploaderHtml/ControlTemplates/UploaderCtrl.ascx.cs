@@ -19,6 +19,7 @@ namespace FileUploaderHtml.ControlTemplates
         }
         protected override void OnPreRender(EventArgs e)
         {
+            base.OnPreRender(e);
         }
     }
 }

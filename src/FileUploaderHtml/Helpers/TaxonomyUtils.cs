@@ -32,7 +32,7 @@ namespace FileUploaderHtml.Helpers
                     taxonomyPickerControl.IsSpanTermStores = false;
                 }
 
-                taxonomyPickerControl.TermSetId.Add(termStoreId);
+                taxonomyPickerControl.SspId.Add(termStoreId);
 
                 taxonomyPickerControl.FieldName = field.Title;
                 taxonomyPickerControl.FieldId = field.Id.ToString();

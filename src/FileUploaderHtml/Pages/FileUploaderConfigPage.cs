@@ -40,7 +40,7 @@ namespace FileUploaderHtml.Pages
 		protected Button btnCancel;
 
 		private bool IsWeb { get { return string.IsNullOrEmpty(ListId); } }
-		private string ListId { get { return Request.QueryString["listId"].ToString(); } }
+		private string ListId { get { return Request.QueryString["listId"]; } }
 		private string ConfigKey 
 		{
 			get
