@@ -285,7 +285,7 @@ namespace FileUploaderHtml.Api
                                     // Milliseconds since the Unix epoch turned into .NET ticks:
                                     // 10,000 ticks per ms plus the epoch offset. Example: 0 gives
                                     // 1970-01-01 00:00 UTC, stored as the server's local time.
-                                    javaScriptTicks = (javaScriptTicks * 10000) + 621355968000000000;
+                                    javaScriptTicks = (javaScriptTicks * TimeSpan.TicksPerMillisecond) + 621355968000000000;
                                     DateTime spNetDateTime = new DateTime(javaScriptTicks, DateTimeKind.Utc).ToLocalTime();
                                     listItem[field.FieldInternalName] = spNetDateTime;
                                 }

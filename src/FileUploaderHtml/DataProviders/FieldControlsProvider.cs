@@ -50,7 +50,7 @@ namespace FileUploaderHtml.DataProviders
                     EnableViewState = true
                 };
             }
-            else if (field.TypeAsString == "TaxonomyFieldType" || field.TypeAsString == "TaxonomyFieldTypeMulti")
+            else if (field.IsTaxonomyField())
             {
                 fieldToolTip = Helpers.TaxonomyUtils.AddTaxonomyControl(list.ParentWeb.Site, field);
             }

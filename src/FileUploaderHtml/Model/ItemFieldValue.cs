@@ -23,11 +23,11 @@ namespace FileUploaderHtml.Model
             object result = null;
             switch (Type)
             {
-                case "InvalidLookup":
+                case Constants.InvalidLookupFieldType:
                     result = new SPFieldLookupValue(Value);
 
                     break;
-                case "InvalidLookupMulti":
+                case Constants.InvalidMultiLookupFieldType:
                     result = new SPFieldLookupValueCollection(Value);
 
                     break;

@@ -123,7 +123,7 @@ namespace FileUploaderHtml.Model
             {
                 var flf = f as SPFieldLookup;
                 AddStringFieldValue(f, value.ToString()).Type =
-                    flf.AllowMultipleValues ? "InvalidLookupMulti" : "InvalidLookup";
+                    flf.AllowMultipleValues ? Constants.InvalidMultiLookupFieldType : Constants.InvalidLookupFieldType;
             }
             else
             {

@@ -98,7 +98,7 @@ namespace FileUploaderHtml.Pages
                         var type = string.Empty;
 
 
-                        if (field.TypeAsString == "TaxonomyFieldType" || field.TypeAsString == "TaxonomyFieldTypeMulti")
+                        if (field.IsTaxonomyField())
                         {
                             taxonomyObjects.Add(TaxonomyUtils.GetMetadataValue(field, value));
                         }

@@ -74,7 +74,7 @@ namespace FileUploaderHtml.Pages
             pnlQueryString.Visible = false;
             pnlVisibleFields.Visible = true;
 
-            var ctrl = Page.LoadControl("/_controltemplates/15/FileUploaderHtml/FieldsPicker.ascx") as ControlTemplates.FieldsPicker;
+            var ctrl = Page.LoadControl(Helpers.Constants.FieldPickerControlPath) as ControlTemplates.FieldsPicker;
             ctrl.List = List;
             ctrl.ForQueryString = true;
             ctrl.ID = FieldsPickerID;
@@ -88,7 +88,7 @@ namespace FileUploaderHtml.Pages
             pnlQueryString.Visible = false;
             pnlVisibleFields.Visible = false;
 
-            var ctrl = Page.LoadControl("/_controltemplates/15/FileUploaderHtml/EditItemControl.ascx") as ControlTemplates.EditItemControl;
+            var ctrl = Page.LoadControl(Helpers.Constants.ItemEditControlPath) as ControlTemplates.EditItemControl;
             ctrl.ID = ItemEditID;
             ctrl.CurrentList = List;
             ctrl.AllowFieldIDs = fieldsIDs;
