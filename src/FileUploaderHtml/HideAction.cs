@@ -14,8 +14,7 @@ namespace FileUploaderHtml
             bool disable = false;
             if (config != null)
             {
-                bool? val = config.IsDisable;
-                disable = (val.GetValueOrDefault() == true && val.HasValue);
+                disable = config.IsDisable == true;
 
                 if (config.SPGroups != null && config.SPGroups.Count > 0)
                 {

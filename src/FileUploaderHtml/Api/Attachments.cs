@@ -48,8 +48,7 @@ namespace FileUploaderHtml.Api
             ConfigItem config = mapper.GetListConfig();
             if (!string.IsNullOrEmpty(config.ForbiddenSymbols))
             {
-                var unduplicatedSymbols = new string((from x in config.ForbiddenSymbols
-                                                      select x).ToHashSet().ToArray());
+                var unduplicatedSymbols = new string(config.ForbiddenSymbols.ToHashSet().ToArray());
                 var regSymb = new Regex(string.Format("[{0}]", Regex.Escape(unduplicatedSymbols).Replace("]", @"\]").Replace("-", @"\-")));
                 strFileUrl = regSymb.Replace(strFileUrl, "");
             }

@@ -91,7 +91,7 @@ namespace FileUploaderHtml.Api
                         // The forbidden characters are deduplicated and escaped into one character
                         // class; each one is removed, not replaced. Example: "a#b%.docx" with "#%"
                         // becomes "ab.docx".
-                        string re = new string(new HashSet<char>(listConfig.ForbiddenSymbols.Select(x => x)).ToArray());
+                        string re = new string(new HashSet<char>(listConfig.ForbiddenSymbols).ToArray());
                         var sanitizerRegex = new Regex(string.Format("[{0}]", Regex.Escape(re).Replace("]", @"\]").Replace("-", @"\-")));
                         filename = sanitizerRegex.Replace(filename, "");
                     }
@@ -153,10 +153,6 @@ namespace FileUploaderHtml.Api
                         // whatever CheckinFiles says.
                         spf.CheckIn("Prirador.Uploader", SPCheckinType.MajorCheckIn);
                         spf.Update();
-                    }
-                    catch (Exception)
-                    {
-                        throw;
                     }
 
                     // On a normal upload, a file left checked out is checked in only when the list

@@ -70,7 +70,6 @@ namespace FileUploaderHtml.ControlTemplates
             base.CreateChildControls();
             if (Request.HttpMethod == "POST" || (Request.HttpMethod == "GET" && IsPredefine))
             {
-                var fields = (IEnumerable<SPField>) null;
                 if (CurrentList.ContentTypes.Count > 1)
                 {
                     if (ddlContentTypes.Items.Count == 0)
@@ -103,8 +102,7 @@ namespace FileUploaderHtml.ControlTemplates
                 }
                 else
                     pnlContentTypes.Visible = false;
-                fields = GetEditableFields();
-                CreateFieldsControls(fields);
+                CreateFieldsControls(GetEditableFields());
             }
         }
 
@@ -186,10 +184,9 @@ namespace FileUploaderHtml.ControlTemplates
         private void TaxonomyValidate_ServerValidate(object source, ServerValidateEventArgs args)
         {
             var cv = source as CustomValidator;
-            var test = String.Empty;
-            var _isValid = TaxonomyUtils.ValidateControl(cv.Parent.Controls[0], out test);
-            args.IsValid = _isValid;
-            cv.ErrorMessage = test;
+            string message;
+            args.IsValid = TaxonomyUtils.ValidateControl(cv.Parent.Controls[0], out message);
+            cv.ErrorMessage = message;
         }
 
         private TableRow AddFieldRow(SPField field, Control c, string parentID)
@@ -253,9 +250,9 @@ namespace FileUploaderHtml.ControlTemplates
             object retval = null;
             if (Controls != null)
             {
-                foreach (var ctrll in Controls)
+                foreach (Control child in Controls)
                 {
-                    ctrl = WebHelper.FindControlRecursive(ctrll as Control, cID);
+                    ctrl = WebHelper.FindControlRecursive(child, cID);
                     if (ctrl != null)
                         break;
                 }

@@ -36,7 +36,7 @@ namespace FileUploaderHtml.EditToolParts
         /// The SharePoint 15 assembly is loaded by full name so the tool pane panel type can be
         /// created by reflection.
         /// </summary>
-        private Assembly spAssembly = Assembly.Load("Microsoft.SharePoint, Version=15.0.0.0,\r\n                                           Culture=neutral, PublicKeyToken=71e9bce111e9429c");
+        private Assembly spAssembly = Assembly.Load("Microsoft.SharePoint, Version=15.0.0.0, Culture=neutral, PublicKeyToken=71e9bce111e9429c");
         private BindingFlags bindingFlags = BindingFlags.Instance | BindingFlags.Public;
 
         protected override void CreateChildControls()

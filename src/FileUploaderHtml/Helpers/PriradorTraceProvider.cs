@@ -18,7 +18,7 @@ namespace FileUploaderHtml.Helpers
             // into a new one for the caller.
             try
             {
-                SPDiagnosticsService diagSvc = Microsoft.SharePoint.Administration.SPDiagnosticsService.Local;
+                SPDiagnosticsService diagSvc = SPDiagnosticsService.Local;
                 // With no local diagnostics service the message is dropped rather than raising.
                 if (diagSvc != null)
                     diagSvc.WriteTrace(

@@ -11,10 +11,9 @@ namespace FileUploaderHtml.Helpers
     {
         public static uint CurrentUICulture()
         {
-            var culture = (uint)(SPContext.Current != null 
-                ? (int)SPContext.Current.Web.Language 
-                : CultureInfo.CurrentCulture.LCID);
-            return culture;
+            return SPContext.Current != null
+                ? SPContext.Current.Web.Language
+                : (uint)CultureInfo.CurrentCulture.LCID;
         }
 
         /// <summary>

@@ -68,8 +68,7 @@ namespace FileUploaderHtml.Helpers
                 throw new ArgumentNullException("object for serialization is null");
             }
 
-            System.Runtime.Serialization.Json.DataContractJsonSerializer jsonSerializer =
-                    new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(T));
+            var jsonSerializer = new DataContractJsonSerializer(typeof(T));
             string result = string.Empty;
 
             using (MemoryStream ms = new MemoryStream())

@@ -124,7 +124,7 @@ namespace FileUploaderHtml.Pages
 			}
 			else
 			{
-				SPUtility.Redirect(SPContext.Current.Web.Url + "/_layouts/listedit.aspx?List=" + HttpUtility.UrlEncode(ListId.ToString()), SPRedirectFlags.Default, HttpContext.Current);
+				SPUtility.Redirect(SPContext.Current.Web.Url + "/_layouts/listedit.aspx?List=" + HttpUtility.UrlEncode(ListId), SPRedirectFlags.Default, HttpContext.Current);
 			}
 		}
 
