@@ -28,8 +28,8 @@ namespace FileUploaderHtml
                     {
                         try
                         {
-                            var mgroup = SPContext.Current.Web.Groups[group];
-                            if (mgroup.ContainsCurrentUser)
+                            var spGroup = SPContext.Current.Web.Groups[group];
+                            if (spGroup.ContainsCurrentUser)
                             {
                                 disable = false;
                                 break;
@@ -37,14 +37,14 @@ namespace FileUploaderHtml
 
                             if (disable)
                             {
-                                var mgr = mgroup.Owner as SPGroup;
-                                if (mgr != null && mgr.ContainsCurrentUser)
+                                var ownerGroup = spGroup.Owner as SPGroup;
+                                if (ownerGroup != null && ownerGroup.ContainsCurrentUser)
                                 {
                                     disable = false;
                                     break;
                                 }
-                                var mur = mgroup.Owner as SPUser;
-                                if (mur != null && mur.LoginName == user.LoginName)
+                                var ownerUser = spGroup.Owner as SPUser;
+                                if (ownerUser != null && ownerUser.LoginName == user.LoginName)
                                 {
                                     disable = false;
                                     break;
@@ -65,25 +65,25 @@ namespace FileUploaderHtml
         {
             base.CreateChildControls();
             string spWebID = SPContext.Current.Web.ID.ToString();
-            SPList cur_list = null;
+            SPList currentList = null;
 
             //Списки и библиотеки
             if (SPContext.Current.ListItem != null)
             {
-                cur_list = SPContext.Current.ListItem.ParentList;
+                currentList = SPContext.Current.ListItem.ParentList;
             }
 
             //Сводка списка
-            if (cur_list == null)
+            if (currentList == null)
             {
-                cur_list = SPContext.Current.List;
+                currentList = SPContext.Current.List;
             }
 
 
 
-            if (cur_list != null)
+            if (currentList != null)
             {
-                Configuration.ConfigMapper mapper = new Configuration.ConfigMapper(cur_list.ID.ToString(),
+                Configuration.ConfigMapper mapper = new Configuration.ConfigMapper(currentList.ID.ToString(),
                                     SPContext.Current.Site, spWebID);
 
                 //Если выключен, то регистрируем стили, чтобы скрыть контроллы

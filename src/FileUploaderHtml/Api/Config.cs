@@ -25,7 +25,7 @@ namespace FileUploaderHtml.Api
                 case "getregionalsettings":
                     result = SerializeHelper.Serialize(new RegionalSetting()
                     {
-                        cultureName = ResourceHelper.Culture.Name,
+                        CultureName = ResourceHelper.Culture.Name,
                         UICulture = ResourceHelper.CurrentUICulture()
                     }, null);
                     break;

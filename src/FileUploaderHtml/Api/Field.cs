@@ -123,15 +123,15 @@ namespace FileUploaderHtml.Api
             Validation.ArgumentNotNullOrEmpty(listID, "ListID");
 
             var allowedFieldsIDs = new List<string>();
-            string QueryStringPrefix = string.Empty;
+            string queryStringPrefix = string.Empty;
             if (!string.IsNullOrEmpty(context.Request.QueryString["QueryStringPrefix"]))
             {
                 // With a prefix "p", parameters are read as "p_fields" and "p_<field>" so several
                 // uploaders can share one URL.
-                QueryStringPrefix = context.Request.QueryString["QueryStringPrefix"] + "_";
+                queryStringPrefix = context.Request.QueryString["QueryStringPrefix"] + "_";
             }
 
-            var allowedFields = context.Request.QueryString[QueryStringPrefix + Constants.AvailableFieldQueryParameterName];
+            var allowedFields = context.Request.QueryString[queryStringPrefix + Constants.AvailableFieldQueryParameterName];
             if (!string.IsNullOrEmpty(allowedFields))
             {
                 var list = SPContext.Current.Web.Lists[new Guid(listID)];
@@ -181,26 +181,26 @@ namespace FileUploaderHtml.Api
 
             var list = SPContext.Current.Web.Lists[new Guid(listID)];
 
-            string QueryStringPrefix = string.Empty;
+            string queryStringPrefix = string.Empty;
             if (!string.IsNullOrEmpty(context.Request.QueryString["QueryStringPrefix"]))
             {
-                QueryStringPrefix = context.Request.QueryString["QueryStringPrefix"] + "_";
+                queryStringPrefix = context.Request.QueryString["QueryStringPrefix"] + "_";
             }
 
             foreach (var qskey in queryString.AllKeys)
             {
                 var qsr = qskey;
-                if (!string.IsNullOrEmpty(QueryStringPrefix))
+                if (!string.IsNullOrEmpty(queryStringPrefix))
                 {
                     // When a prefix is set, only keys that start with it are used; keys without a
                     // name come as null and are skipped.
-                    if (qskey == null || !qskey.StartsWith(QueryStringPrefix))
+                    if (qskey == null || !qskey.StartsWith(queryStringPrefix))
                     {
                         continue;
                     }
                     else
                     {
-                        qsr = qskey.Substring(QueryStringPrefix.Length);
+                        qsr = qskey.Substring(queryStringPrefix.Length);
                     }
                 }
                 // Query keys that do not match a field name are ignored.

@@ -19,20 +19,20 @@ namespace FileUploaderHtml.DataProviders
             if (list == null)
                 throw new ArgumentNullException();
 
-            Dictionary<SPField, System.Web.UI.Control> newIems = new Dictionary<SPField, System.Web.UI.Control>();
+            Dictionary<SPField, System.Web.UI.Control> controls = new Dictionary<SPField, System.Web.UI.Control>();
             var fields = GetEditableFields(list);
 
             foreach (SPField field in fields)
             {
-                newIems.Add(field, GetFieldControl(field));
+                controls.Add(field, GetFieldControl(field));
             }
 
-            return newIems;
+            return controls;
         }
 
         internal static System.Web.UI.Control GetFieldControl(SPField field)
         {
-            System.Web.UI.Control fieldToolTip = null;
+            System.Web.UI.Control fieldControl = null;
 
             var list = field.ParentList;
             var listId = list.ID;
@@ -41,7 +41,7 @@ namespace FileUploaderHtml.DataProviders
             // field's own control.
             if (field.FieldRenderingControl is RichTextField)
             {
-                fieldToolTip = new InputFormTextBox
+                fieldControl = new InputFormTextBox
                 {
                     RichText = true,
                     RichTextMode = Microsoft.SharePoint.SPRichTextMode.Compatible,
@@ -52,7 +52,7 @@ namespace FileUploaderHtml.DataProviders
             }
             else if (field.IsTaxonomyField())
             {
-                fieldToolTip = Helpers.TaxonomyUtils.AddTaxonomyControl(list.ParentWeb.Site, field);
+                fieldControl = Helpers.TaxonomyUtils.AddTaxonomyControl(list.ParentWeb.Site, field);
             }
             else
             {
@@ -68,10 +68,10 @@ namespace FileUploaderHtml.DataProviders
                 SPContext renderContext = SPContext.GetContext(HttpContext.Current, list.DefaultView.ID, listId, list.ParentWeb);
                 control.RenderContext = renderContext;
 
-                fieldToolTip = control;
+                fieldControl = control;
             }
 
-            return fieldToolTip;
+            return fieldControl;
         }
 
         /// <summary>

@@ -23,10 +23,10 @@ namespace FileUploaderHtml.EditToolParts
         public Panel ControlPanel = new Panel();
         private Panel propertyPanel;
 
-        public BaseEditToolPart(string PartID, string Title)
+        public BaseEditToolPart(string partID, string title)
         {
-            this.ID = PartID;
-            this.Title = Title;
+            this.ID = partID;
+            this.Title = title;
             ControlPanel.Attributes["id"] = this.ClientID;
             ControlPanel.Style.Add("padding", "1px");
             this.ChromeType = PartChromeType.None;
@@ -55,10 +55,10 @@ namespace FileUploaderHtml.EditToolParts
             // Discards whatever the base added, leaving only the UpdatePanel. An UpdatePanel needs
             // a ScriptManager on the page.
             Controls.Clear();
-            UpdatePanel UP = new UpdatePanel();
-            UP.ID = "updPanelBase";
-            UP.ContentTemplateContainer.Controls.Add(propertyPanel);
-            Controls.Add(UP);
+            UpdatePanel updatePanel = new UpdatePanel();
+            updatePanel.ID = "updPanelBase";
+            updatePanel.ContentTemplateContainer.Controls.Add(propertyPanel);
+            Controls.Add(updatePanel);
         }
     }
 }

@@ -11,8 +11,8 @@ namespace FileUploaderHtml.EditToolParts
         private const string pathToControl = "~/_controltemplates/15/FileUploaderHtml/EditToolParts/GeneralEditToolPartControl.ascx";
         private GeneralEditToolPartControl control;
 
-        public GeneralEditToolPart(string PartID, string Title)
-            : base(PartID, Title)
+        public GeneralEditToolPart(string partID, string title)
+            : base(partID, title)
         { }
 
         /// <summary>

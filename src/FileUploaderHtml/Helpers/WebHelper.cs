@@ -8,17 +8,17 @@ namespace FileUploaderHtml.Helpers
 {
     internal static class WebHelper
     {
-        internal static Control FindControlRecursive(Control Root, string Id)
+        internal static Control FindControlRecursive(Control root, string id)
         {
-            if (Root.ID == Id)
+            if (root.ID == id)
             {
-                return Root;
+                return root;
             }
             Control rc = null;
 
-            foreach (Control c in Root.Controls)
+            foreach (Control c in root.Controls)
             {
-                rc = FindControlRecursive(c, Id);
+                rc = FindControlRecursive(c, id);
                 if (rc != null)
                 {
                     return rc;

@@ -6,7 +6,7 @@ namespace FileUploaderHtml.Model
     public class RegionalSetting
     {
         [DataMember(Name = "cultureName")]
-        public string cultureName { get; set; }
+        public string CultureName { get; set; }
 
         [DataMember(Name = "UICulture")]
         public uint UICulture { get; set; }

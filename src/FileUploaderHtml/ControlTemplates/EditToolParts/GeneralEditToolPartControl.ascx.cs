@@ -89,21 +89,18 @@ namespace FileUploaderHtml.ControlTemplates.EditToolParts
             }
         }
 
-        /// <summary>
-        /// The parameter shadows the Config property, so every read here uses the argument.
-        /// </summary>
-        private void BindControls(ConfigItem Config)
+        private void BindControls(ConfigItem config)
         {
-            txbFolder.Text = Config.FolderPath;
-            cbOverwrite.Checked = Config.OverwriteFiles;
-            cbShowOverwrite.Checked = Config.ShowOverwriteOption;
-            cbShowFolder.Checked = Config.ShowChangeFolderOption;
-            cbReplaceChar.Checked = Config.ReplaceInvalidNameChar;
-            cbShowAllProperties.Checked = Config.ShowAllFilesProperties;
+            txbFolder.Text = config.FolderPath;
+            cbOverwrite.Checked = config.OverwriteFiles;
+            cbShowOverwrite.Checked = config.ShowOverwriteOption;
+            cbShowFolder.Checked = config.ShowChangeFolderOption;
+            cbReplaceChar.Checked = config.ReplaceInvalidNameChar;
+            cbShowAllProperties.Checked = config.ShowAllFilesProperties;
             // Sizes are shown as plain integers; Update parses them back.
-            txbFileSize.Text = Config.FileSize.ToString();
-            txbAllFileSize.Text = Config.AllFilesSize.ToString();
-            txbFileTypes.Text = Config.FileTypes;
+            txbFileSize.Text = config.FileSize.ToString();
+            txbAllFileSize.Text = config.AllFilesSize.ToString();
+            txbFileTypes.Text = config.FileTypes;
         }
 
         private void BindListsDdl(string value)

@@ -48,7 +48,7 @@ namespace FileUploaderHtml.Features.Prirador.FUHtml
                 // work runs elevated.
                 SPSecurity.RunWithElevatedPrivileges(() =>
                                                          {
-                                                             List<SPWebConfigModification> aToRemove = new List<SPWebConfigModification>();
+                                                             List<SPWebConfigModification> toRemove = new List<SPWebConfigModification>();
                                                              // Entries are collected first and removed afterwards
                                                              // because the collection cannot be changed while it
                                                              // is being enumerated.
@@ -58,15 +58,15 @@ namespace FileUploaderHtml.Features.Prirador.FUHtml
                                                                  // repeated installs or upgrades do not pile up
                                                                  // duplicates.
                                                                  if (mod.Owner == "Kanban.Owner")
-                                                                     aToRemove.Add(mod);
+                                                                     toRemove.Add(mod);
                                                              }
-                                                             foreach (SPWebConfigModification mod in aToRemove)
+                                                             foreach (SPWebConfigModification mod in toRemove)
                                                                  svc.WebConfigModifications.Remove(mod);
 
                                                              // The removal is saved and applied only when
                                                              // something was removed, which skips a farm-wide
                                                              // web.config write on a first install.
-                                                             if (aToRemove.Count > 0)
+                                                             if (toRemove.Count > 0)
                                                              {
 
                                                                  svc.Update();
