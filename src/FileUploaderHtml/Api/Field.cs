@@ -209,7 +209,7 @@ namespace FileUploaderHtml.Api
                     try
                     {
                         var field = list.Fields.GetFieldByInternalName(qsr);
-                        if ((field.IsTaxonomyField()))
+                        if (field.IsTaxonomyField())
                         {
                             data.AddMetadataFieldValue(field, queryString[qskey]);
                         }
