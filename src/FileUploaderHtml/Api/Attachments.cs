@@ -46,12 +46,7 @@ namespace FileUploaderHtml.Api
             var mapper = new Configuration.ConfigMapper(listId, SPContext.Current.Web.Site, SPContext.Current.Web.ID.ToString());
 
             ConfigItem config = mapper.GetListConfig();
-            if (!string.IsNullOrEmpty(config.ForbiddenSymbols))
-            {
-                var unduplicatedSymbols = new string(config.ForbiddenSymbols.ToHashSet().ToArray());
-                var regSymb = new Regex(string.Format("[{0}]", Regex.Escape(unduplicatedSymbols).Replace("]", @"\]").Replace("-", @"\-")));
-                strFileUrl = regSymb.Replace(strFileUrl, "");
-            }
+            strFileUrl = strFileUrl.RemoveForbiddenSymbols(config.ForbiddenSymbols);
 
             if (overwrite)
             {

@@ -86,15 +86,7 @@ namespace FileUploaderHtml.Api
                     var fldMapper = new ConfigMapper(spFolder.ParentListId.ToString(), SPContext.Current.Web.Site, SPContext.Current.Web.ID.ToString());
                     var listConfig = fldMapper.GetListConfig();
 
-                    if (!string.IsNullOrEmpty(listConfig.ForbiddenSymbols))
-                    {
-                        // The forbidden characters are deduplicated and escaped into one character
-                        // class; each one is removed, not replaced. Example: "a#b%.docx" with "#%"
-                        // becomes "ab.docx".
-                        string re = new string(new HashSet<char>(listConfig.ForbiddenSymbols).ToArray());
-                        var sanitizerRegex = new Regex(string.Format("[{0}]", Regex.Escape(re).Replace("]", @"\]").Replace("-", @"\-")));
-                        filename = sanitizerRegex.Replace(filename, "");
-                    }
+                    filename = filename.RemoveForbiddenSymbols(listConfig.ForbiddenSymbols);
 
                     SPFile spf = null;
                     try

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Web.UI;
 using FileUploaderHtml.Model;
 using Microsoft.Office.DocumentManagement.VideoSets;
@@ -10,6 +11,20 @@ namespace FileUploaderHtml.Helpers
 {
     internal static class Extensions
     {
+        /// <summary>
+        /// Removes each forbidden character from the name, for Upload and Attachments alike. The
+        /// characters are deduplicated and escaped into one character class, "]" and "-" included;
+        /// each one is removed, not replaced. Example: "a#b%.docx" with "#%" becomes "ab.docx".
+        /// </summary>
+        internal static string RemoveForbiddenSymbols(this string name, string forbiddenSymbols)
+        {
+            if (string.IsNullOrEmpty(forbiddenSymbols))
+                return name;
+            string re = new string(new HashSet<char>(forbiddenSymbols).ToArray());
+            var sanitizerRegex = new Regex(string.Format("[{0}]", Regex.Escape(re).Replace("]", @"\]").Replace("-", @"\-")));
+            return sanitizerRegex.Replace(name, "");
+        }
+
         /// <summary>
         /// Registers client script for the page if it is not registered yet
         /// </summary>
