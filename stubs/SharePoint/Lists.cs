@@ -49,6 +49,8 @@ namespace Microsoft.SharePoint
     {
         internal readonly List<Row> Rows = new List<Row>();
         internal readonly List<string> FolderUrls = new List<string>();
+        /// <summary>ID, ContentType, ContentTypeId, Title and FileLeafRef or Attachments come first in every list.</summary>
+        internal const int BuiltInFieldCount = 5;
         private int nextId = 1;
 
         internal SPList(SPWeb web, XElement x)
@@ -83,7 +85,7 @@ namespace Microsoft.SharePoint
                 ContentTypes.Items.Add(new SPContentType(this, library ? "0x0101" : "0x01", library ? "Document" : "Item", false, Fields.Items.Select(f => f.InternalName)));
             foreach (var ct in cts)
                 ContentTypes.Items.Add(new SPContentType(this, Store.Attr(ct, "id"), Store.Attr(ct, "name"), Store.Attr(ct, "hidden") == "true",
-                    Fields.Items.Take(5).Select(f => f.InternalName).Concat(Store.Attr(ct, "fields", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))));
+                    Fields.Items.Take(BuiltInFieldCount).Select(f => f.InternalName).Concat(Store.Attr(ct, "fields", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))));
         }
 
         internal void LoadItems(XElement x)
@@ -282,11 +284,15 @@ namespace Microsoft.SharePoint
         private readonly SPFolder folder;
         internal SPFileCollection(SPFolder folder) { this.folder = folder; }
 
+        private bool InFolder(Row r)
+        {
+            return r.FileName != null && string.Equals(r.FolderUrl, folder.ServerRelativeUrl, StringComparison.OrdinalIgnoreCase);
+        }
+
         private Row Find(string name)
         {
             lock (folder.List.Rows)
-                return folder.List.Rows.FirstOrDefault(r => r.FileName != null && string.Equals(r.FolderUrl, folder.ServerRelativeUrl, StringComparison.OrdinalIgnoreCase)
-                    && string.Equals(r.FileName, name, StringComparison.OrdinalIgnoreCase));
+                return folder.List.Rows.FirstOrDefault(r => InFolder(r) && string.Equals(r.FileName, name, StringComparison.OrdinalIgnoreCase));
         }
 
         public SPFile this[string urlOfFile]
@@ -317,7 +323,7 @@ namespace Microsoft.SharePoint
             if (row != null)
             {
                 var mine = row.CheckedOutBy != null && row.CheckedOutBy.ID == user.ID;
-                var metadata = row.Values.Any(v => v.Value != null && folder.List.Fields.Items.Skip(5).Any(f => f.InternalName == v.Key));
+                var metadata = row.Values.Any(v => v.Value != null && folder.List.Fields.Items.Skip(SPList.BuiltInFieldCount).Any(f => f.InternalName == v.Key));
                 if (!overwrite || (metadata && !mine))
                     throw new SPException("A file with the name " + folder.ServerRelativeUrl + "/" + urlOfFile + " already exists.");
             }
@@ -338,7 +344,7 @@ namespace Microsoft.SharePoint
         {
             List<Row> rows;
             lock (folder.List.Rows)
-                rows = folder.List.Rows.Where(r => r.FileName != null && string.Equals(r.FolderUrl, folder.ServerRelativeUrl, StringComparison.OrdinalIgnoreCase)).ToList();
+                rows = folder.List.Rows.Where(InFolder).ToList();
             return rows.Select(r => new SPFile(folder.List, r)).GetEnumerator();
         }
 
