@@ -57,7 +57,8 @@ namespace Microsoft.SharePoint
                 var v = new SPFieldLookupValue(fieldValue);
                 LookupId = v.LookupId;
                 LookupValue = v.LookupValue;
-                if (string.IsNullOrEmpty(LookupValue) && web.GetUser(LookupId) != null) LookupValue = web.GetUser(LookupId).Name;
+                var user = string.IsNullOrEmpty(LookupValue) ? web.GetUser(LookupId) : null;
+                if (user != null) LookupValue = user.Name;
             }
             else
             {
