@@ -7,7 +7,7 @@ namespace FileUploaderHtml.Tests
 {
     public class ConfigTests
     {
-        private static readonly SPSite Site = new SPSite(new Guid("5a3f1c2e-8d4b-4e6a-9c7f-1b2d3e4f5a60"));
+        private static readonly SPSite Site = new SPSite(new Guid(SiteFixture.SiteId));
 
         [Fact]
         public void ListSettingsSavedThroughTheMapperComeBackAsTheRelevantConfig()

@@ -8,7 +8,7 @@ namespace FileUploaderHtml.Tests
     /// <summary>Static code the tests run inside the site's domain; arguments are joined by '|'.</summary>
     public static class InSite
     {
-        private static SPWeb Web { get { return new SPSite(new Guid("5a3f1c2e-8d4b-4e6a-9c7f-1b2d3e4f5a60")).RootWeb; } }
+        private static SPWeb Web { get { return new SPSite(new Guid(SiteFixture.SiteId)).RootWeb; } }
 
         /// <summary>listId|config XML: stores the list's config for the web.</summary>
         public static string SaveConfig(string argument)

@@ -14,6 +14,7 @@ namespace FileUploaderHtml.Tests
     /// </summary>
     public class SiteFixture
     {
+        public const string SiteId = "5a3f1c2e-8d4b-4e6a-9c7f-1b2d3e4f5a60";
         public const string Documents = "d1a2b3c4-0001-4000-8000-000000000001";
         public const string Videos = "d1a2b3c4-0002-4000-8000-000000000002";
         public const string Projects = "d1a2b3c4-0003-4000-8000-000000000003";
